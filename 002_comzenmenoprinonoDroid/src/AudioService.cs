@@ -1,0 +1,29 @@
+using Android.Media;
+using com.zenmeno.prinono.Model;
+using Android.App;
+using Android.Content.Res;
+
+namespace com.zenmeno.prinono.Droid
+{
+    public class AudioService : IAudio
+    {
+        private MediaPlayer podcastPlayer;
+        public AudioService()
+        {
+        }
+
+        public void PlayAudioFile(string fileName)
+        {
+            MediaPlayer player = new MediaPlayer();
+
+            // OpenFd works only for assets stored uncompressed in the package.
+            AssetFileDescriptor fileDescriptoProvider = Application.Context.Assets.OpenFd(fileName);
+
+            player.Prepared += (s, e) => { player.Start(); };
+            // Offset and length select this asset's bytes within the package file the descriptor
+            // opens.
+            player.SetDataSource(fileDescriptoProvider.FileDescriptor, fileDescriptoProvider.StartOffset, fileDescriptoProvider.Length);
+            player.Prepare();
+        }
+    }
+}

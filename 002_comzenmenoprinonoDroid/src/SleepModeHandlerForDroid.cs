@@ -1,0 +1,30 @@
+using Android.App;
+using Android.Views;
+using Xamarin.Forms;
+using com.zenmeno.prinono.Droid;
+using com.zenmeno.prinono.Model;
+using Xamarin.Essentials;
+
+namespace com.zenmeno.prinono.Droid
+{
+    public class SleepModeHandlerForDroid : ISleepModeHandler
+    {
+        #region ISleepModeHandlerForDroid implementation
+        public void BlockSleepMode(bool blockSleepMode)
+        {
+            Device.BeginInvokeOnMainThread(() =>
+            {
+                var mainActivity = (MainActivity)Platform.CurrentActivity;
+                if (blockSleepMode)
+                {
+                    mainActivity.Window.AddFlags(WindowManagerFlags.KeepScreenOn);
+                }
+                else
+                {
+                    mainActivity.Window.ClearFlags(WindowManagerFlags.KeepScreenOn);
+                }
+            });
+        }
+        #endregion
+    }
+}
