@@ -227,7 +227,7 @@ namespace com.zenmeno.prinono
 
             HttpClient client = new HttpClient();
             StringContent dataToSend = new StringContent(Newtonsoft.Json.JsonConvert.SerializeObject(arch), Encoding.UTF8, "application/json");
-            HttpResponseMessage response = await client.PostAsync("https://graphql-r24.ilsole24ore.com/graphql", dataToSend);
+            HttpResponseMessage response = await client.PostAsync(Runtime.Instance.Settings.ArchiveUrl, dataToSend);
 
             if (response.IsSuccessStatusCode)
             {

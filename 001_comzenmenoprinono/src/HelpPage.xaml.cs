@@ -1,4 +1,3 @@
-using com.zenmeno.prinono.Localization;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

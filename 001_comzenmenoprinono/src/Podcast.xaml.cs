@@ -30,7 +30,7 @@ namespace com.zenmeno.prinono
 
         private async Task LoadItems()
         {
-            var feed = await FeedReader.ReadAsync("https://backr24.ilsole24ore.com/podcast/prinono.xml");
+            var feed = await FeedReader.ReadAsync(Runtime.Instance.Settings.FeedUrl);
             var feedItems = feed.Items.ToList();
             FeedItems = new List<FeedItem>();
             foreach (var f_item in feedItems)

@@ -5,6 +5,7 @@ using Android.Content.PM;
 using Android.Net;
 using com.zenmeno.prinono.Model;
 
+[assembly: Xamarin.Forms.Dependency(typeof(com.zenmeno.prinono.Droid.AppRating))]
 namespace com.zenmeno.prinono.Droid
 {
     public class AppRating : IAppRating

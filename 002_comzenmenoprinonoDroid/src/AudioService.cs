@@ -3,6 +3,7 @@ using com.zenmeno.prinono.Model;
 using Android.App;
 using Android.Content.Res;
 
+[assembly: Xamarin.Forms.Dependency(typeof(com.zenmeno.prinono.Droid.AudioService))]
 namespace com.zenmeno.prinono.Droid
 {
     public class AudioService : IAudio

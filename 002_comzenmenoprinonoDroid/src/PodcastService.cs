@@ -4,6 +4,7 @@ using com.zenmeno.prinono.Model;
 using Android.App;
 using Android.Content.Res;
 
+[assembly: Xamarin.Forms.Dependency(typeof(com.zenmeno.prinono.Droid.PodcastService))]
 namespace com.zenmeno.prinono.Droid
 {
     public class PodcastService : IPodcast

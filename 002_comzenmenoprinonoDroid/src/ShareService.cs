@@ -8,6 +8,7 @@ using Xamarin.Essentials;
 using System.IO;
 using System.Drawing;
 
+[assembly: Dependency(typeof(ShareService))]
 namespace com.zenmeno.prinono.Droid
 {
     public class ShareService : IShareService

@@ -5,6 +5,7 @@ using com.zenmeno.prinono.Droid;
 using com.zenmeno.prinono.Model;
 using Xamarin.Essentials;
 
+[assembly: Dependency(typeof(SleepModeHandlerForDroid))]
 namespace com.zenmeno.prinono.Droid
 {
     public class SleepModeHandlerForDroid : ISleepModeHandler

@@ -44,8 +44,8 @@ namespace com.zenmeno.prinono.Model
             Description = ep.summary;
             Title = ep.title;
             // The archive entry holds only a relative download path, which is appended to the
-            // fixed audio base URL.
-            Link = "https://podcast-radio24.ilsole24ore.com/radio24_audio/" + ep.downloadLink;
+            // audio base URL of the settings.
+            Link = Runtime.Instance.Settings.AudioUrl + ep.downloadLink;
 
             if (Device.RuntimePlatform == Device.iOS)
             {
