@@ -102,7 +102,7 @@ namespace com.zenmeno.prinono
                 await item.Download();
                 selectedImage.IsVisible = true;
                 selectedProgress.IsVisible = false;
-                selectedImage.Source = "trash.png";
+                selectedImage.Source = item.StateImage;
             }
             else
             {

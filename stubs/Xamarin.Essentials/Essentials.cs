@@ -79,44 +79,16 @@ namespace Xamarin.Essentials
         }
     }
 
-    public readonly struct DevicePlatform : IEquatable<DevicePlatform>
+    public sealed class DevicePlatform
     {
-        readonly string name;
-
-        DevicePlatform(string name)
-        {
-            this.name = name;
-        }
-
-        public static DevicePlatform Android { get; } = new DevicePlatform("Android");
-        public static DevicePlatform iOS { get; } = new DevicePlatform("iOS");
-
-        public bool Equals(DevicePlatform other) => name == other.name;
-        public override bool Equals(object obj) => obj is DevicePlatform other && Equals(other);
-        public override int GetHashCode() => name?.GetHashCode() ?? 0;
-        public override string ToString() => name;
-        public static bool operator ==(DevicePlatform left, DevicePlatform right) => left.Equals(right);
-        public static bool operator !=(DevicePlatform left, DevicePlatform right) => !left.Equals(right);
+        public static DevicePlatform Android { get; } = new DevicePlatform();
+        public static DevicePlatform iOS { get; } = new DevicePlatform();
     }
 
-    public readonly struct DeviceIdiom : IEquatable<DeviceIdiom>
+    public sealed class DeviceIdiom
     {
-        readonly string name;
-
-        DeviceIdiom(string name)
-        {
-            this.name = name;
-        }
-
-        public static DeviceIdiom Phone { get; } = new DeviceIdiom("Phone");
-        public static DeviceIdiom Tablet { get; } = new DeviceIdiom("Tablet");
-
-        public bool Equals(DeviceIdiom other) => name == other.name;
-        public override bool Equals(object obj) => obj is DeviceIdiom other && Equals(other);
-        public override int GetHashCode() => name?.GetHashCode() ?? 0;
-        public override string ToString() => name;
-        public static bool operator ==(DeviceIdiom left, DeviceIdiom right) => left.Equals(right);
-        public static bool operator !=(DeviceIdiom left, DeviceIdiom right) => !left.Equals(right);
+        public static DeviceIdiom Phone { get; } = new DeviceIdiom();
+        public static DeviceIdiom Tablet { get; } = new DeviceIdiom();
     }
 
     /// <summary>An Android phone.</summary>
