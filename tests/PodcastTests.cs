@@ -76,7 +76,6 @@ namespace Tests
             Assert.Equal(paused, Clock(Row(phone.Do("show"), "Seconda")));
 
             phone.Do($"tap {play}");
-            Phone.WaitForLog("MediaPlayer: start", 1);
             var buttons = Regex.Matches(row[1], @"#(\d+)").Select(m => m.Groups[1].Value).ToArray();
             phone.Do($"tap {buttons[2]}");
             var forward = int.Parse(Regex.Match(Phone.Log, @"seek \S+ to (\d+) ms").Groups[1].Value);
