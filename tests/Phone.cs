@@ -47,22 +47,20 @@ namespace Tests
 
         public string WaitFor(Func<string, bool> done, int seconds = 10, string what = "the screen to change")
         {
-            var end = DateTime.UtcNow.AddSeconds(seconds);
-            string screen;
-            while (!done(screen = Screen.Show()))
-            {
-                Assert.True(DateTime.UtcNow < end, $"waited for {what}; the screen shows:\n{screen}");
-                Thread.Sleep(100);
-            }
+            string screen = null;
+            Poll(() => done(screen = Screen.Show()), seconds, () => $"waited for {what}; the screen shows:\n{screen}");
             return screen;
         }
 
-        public static void WaitForLog(string text, int seconds = 10)
+        public static void WaitForLog(string text, int seconds = 10) =>
+            Poll(() => Log.Contains(text), seconds, () => $"waited for '{text}' in the device log:\n{Log}");
+
+        static void Poll(Func<bool> done, int seconds, Func<string> failure)
         {
             var end = DateTime.UtcNow.AddSeconds(seconds);
-            while (!Log.Contains(text))
+            while (!done())
             {
-                Assert.True(DateTime.UtcNow < end, $"waited for '{text}' in the device log:\n{Log}");
+                Assert.True(DateTime.UtcNow < end, failure());
                 Thread.Sleep(100);
             }
         }

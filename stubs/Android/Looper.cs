@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Threading;
+using System.Threading.Tasks;
 using Android.Launcher;
 
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Xamarin.Essentials")]
@@ -44,9 +45,18 @@ namespace Android.OS
         {
             if (IsCurrent)
                 return function();
-            var done = new TaskCompletionSourceWithResult<T>();
-            Post(() => done.Set(function));
-            return done.Wait(this);
+            var done = new TaskCompletionSource<T>();
+            Post(() =>
+            {
+                try { done.SetResult(function()); }
+                catch (Exception e) { done.SetException(e); }
+            });
+            while (!((IAsyncResult)done.Task).AsyncWaitHandle.WaitOne(100))
+            {
+                if (queue.IsCompleted)
+                    throw new InvalidOperationException("the app has ended", Crash);
+            }
+            return done.Task.GetAwaiter().GetResult();
         }
 
         internal void Quit()
@@ -91,32 +101,6 @@ namespace Android.OS
             public override void Send(SendOrPostCallback d, object state) => looper.Call(() => { d(state); return 0; });
 
             public override SynchronizationContext CreateCopy() => this;
-        }
-
-        sealed class TaskCompletionSourceWithResult<T>
-        {
-            readonly ManualResetEventSlim set = new ManualResetEventSlim();
-            T result;
-            Exception error;
-
-            public void Set(Func<T> function)
-            {
-                try { result = function(); }
-                catch (Exception e) { error = e; }
-                finally { set.Set(); }
-            }
-
-            public T Wait(Looper looper)
-            {
-                while (!set.Wait(100))
-                {
-                    if (looper.queue.IsCompleted)
-                        throw new InvalidOperationException("the app has ended", looper.Crash);
-                }
-                if (error != null)
-                    throw new InvalidOperationException(error.Message, error);
-                return result;
-            }
         }
     }
 }

@@ -53,10 +53,12 @@ namespace Android.Launcher
                 case "show":
                     break;
                 case "tab":
-                    Act(() => Select(Tabs(), arg));
+                    var tabs = looper.Call(Tabs);
+                    Act(() => Select(tabs, arg));
                     break;
                 case "page":
-                    Act(() => Select(Carousel(), arg));
+                    var carousel = looper.Call(Carousel);
+                    Act(() => Select(carousel, arg));
                     break;
                 case "tap":
                     var tapped = Find(arg);
@@ -103,7 +105,7 @@ namespace Android.Launcher
             return looper.Call(() =>
             {
                 var text = new Text();
-                Page(((FormsAppCompatActivity)activity).MainPage, text);
+                Page(Shown, text);
                 numbered = text.Numbered;
                 return text.ToString();
             });

@@ -10,7 +10,7 @@ namespace Xamarin.Plugin.Calendar.Controls
 {
     public class Calendar : ContentView
     {
-        int day = 1, month = DateTime.Today.Month, year = DateTime.Today.Year;
+        int month = DateTime.Today.Month, year = DateTime.Today.Year;
         CultureInfo culture = CultureInfo.CurrentCulture;
 
         public Calendar()
@@ -19,7 +19,7 @@ namespace Xamarin.Plugin.Calendar.Controls
         }
 
         public CultureInfo Culture { get { return culture; } set { culture = value; Build(); } }
-        public int Day { get { return day; } set { day = value; Build(); } }
+        public int Day { get; set; }
         public int Month { get { return month; } set { month = value; Build(); } }
         public int Year { get { return year; } set { year = value; Build(); } }
         public ICommand DayTappedCommand { get; set; }
@@ -87,7 +87,7 @@ namespace Xamarin.Plugin.Calendar.Controls
 
         void Tap(DateTime date)
         {
-            day = date.Day;
+            Day = date.Day;
             if (DayTappedCommand?.CanExecute(date) == true)
                 DayTappedCommand.Execute(date);
         }
