@@ -58,6 +58,8 @@ namespace Tests
                 Assert.Equal("", ((object)null).ToSafeString());
                 Assert.Equal("NO", "[dbo].[CUSTOMERS].NO".GetUnaliasedFieldName());
                 Assert.True("OK".IsOk());
+                Assert.Equal(3.5, "3.5".ToDouble());
+                Assert.Equal(3.5m, "3.5".ToDecimal());
 
                 CultureInfo.CurrentCulture = new CultureInfo("it-IT");
                 Assert.Equal(0.5, ".5".ToDouble());

@@ -55,6 +55,13 @@ namespace Tests
             phone.Do("refresh");
             phone.WaitFor(s => !s.Contains("(refreshing)") && s.Contains("Quarta puntata"));
             Assert.Equal(2, Regex.Matches(Phone.Log, "GET /feed.xml").Count);
+
+            server.Dispose();
+            phone.Do("refresh");
+            phone.WaitFor(s => !s.Contains("(refreshing)"));
+            phone.Do("tab 1");
+            phone.Do("tab 3");
+            phone.WaitFor(s => s.Contains("Ultimi Podcast") && !s.Contains("(busy)"));
         }
 
         [Fact]
@@ -87,6 +94,11 @@ namespace Tests
             row = Row(phone.Do($"tap {buttons[1]}"), "Seconda");
             Assert.StartsWith($"#{play} [play.png]", row[0]);
             Assert.Contains("MediaPlayer: stop", Phone.Log);
+            var url = $"{server.BaseUrl}audio/{server.Catalogue[1].File}";
+            phone.Do($"tap {play}");
+            phone.WaitFor(_ => Phone.Log.Split($"prepared {url}").Length == 3);
+            phone.Do("show");
+            Assert.Equal(2, Phone.Log.Split($"start {url} at 0 ms").Length - 1);
 
             phone.Do($"tap {Phone.Number(screen, "Prima puntata")}");
             Phone.WaitForLog($"completed {server.BaseUrl}audio/{server.Catalogue[0].File}", 15);
@@ -147,6 +159,11 @@ namespace Tests
             phone.Do($"tap {empty}");
             phone.WaitFor(s => !s.Contains("puntata"));
             Assert.Equal(2, Regex.Matches(Phone.Log, "POST /graphql").Count);
+
+            server.Dispose();
+            phone.Do($"tap {day}");
+            Thread.Sleep(1000);
+            Assert.True(phone.Screen.IsRunning);
         }
     }
 }

@@ -77,6 +77,7 @@ namespace Tests
             phone.Do("tap Canale Rosso");
             var first = phone.Do("tap Clip 02");
             Phone.WaitForLog("MediaPlayer: start app/clip02.mp3");
+            Phone.WaitForLog("MediaPlayer: release app/clip02.mp3");
             Assert.Contains("{yellow} [canale_rosso.png] Clip 02", first);
             Assert.Contains("[share_activated.png]", first);
 

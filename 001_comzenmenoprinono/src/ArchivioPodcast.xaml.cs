@@ -101,6 +101,7 @@ namespace com.zenmeno.prinono
             }
             catch (Exception)
             {
+                item.Stop();
             }
         }
 
@@ -225,31 +226,37 @@ namespace com.zenmeno.prinono
             arch.query = "query episodeArchive($limit: Int!, $skip: Int!, $programId: String, $from: String!, $to: String) {\n  episodeArchive(limit: $limit, skip: $skip, programId: $programId, from: $from, to: $to) {\nuuid\ndate\nsummary\ndownloadLink\nslug\ntitle\nmultimediaSrc\n}}\"";
             this.FeedItems = new List<FeedItem>();
 
-            HttpClient client = new HttpClient();
-            StringContent dataToSend = new StringContent(Newtonsoft.Json.JsonConvert.SerializeObject(arch), Encoding.UTF8, "application/json");
-            HttpResponseMessage response = await client.PostAsync(Runtime.Instance.Settings.ArchiveUrl, dataToSend);
-
-            if (response.IsSuccessStatusCode)
+            try
             {
-                var str = response.Content.ReadAsStringAsync().Result;
-                if (str != null)
+                using HttpClient client = new HttpClient();
+                StringContent dataToSend = new StringContent(Newtonsoft.Json.JsonConvert.SerializeObject(arch), Encoding.UTF8, "application/json");
+                using HttpResponseMessage response = await client.PostAsync(Runtime.Instance.Settings.ArchiveUrl, dataToSend);
+
+                if (response.IsSuccessStatusCode)
                 {
-                    ArchivePodcastResult x = Newtonsoft.Json.JsonConvert.DeserializeObject<ArchivePodcastResult>(str);
-                    if (x != null && x.data != null)
+                    var str = response.Content.ReadAsStringAsync().Result;
+                    if (str != null)
                     {
-                        if (CurrentItem != null)
+                        ArchivePodcastResult x = Newtonsoft.Json.JsonConvert.DeserializeObject<ArchivePodcastResult>(str);
+                        if (x != null && x.data != null)
                         {
-                            CurrentItem.Stop();
+                            if (CurrentItem != null)
+                            {
+                                CurrentItem.Stop();
+                            }
+                            foreach (var item in x.data?.episodeArchive)
+                            {
+                                CurrentItem = new OfflineFeedItem(item);
+                                this.FeedItems.Add(CurrentItem);
+                                break;
+                            }
+                            BindableLayout.SetItemsSource(this.stackLayout, this.FeedItems);
                         }
-                        foreach (var item in x.data?.episodeArchive)
-                        {
-                            CurrentItem = new OfflineFeedItem(item);
-                            this.FeedItems.Add(CurrentItem);
-                            break;
-                        }
-                        BindableLayout.SetItemsSource(this.stackLayout, this.FeedItems);
                     }
                 }
+            }
+            catch (Exception)
+            {
             }
             this.progressFetch.IsVisible = false;
             this.progressFetch.IsRunning = false;

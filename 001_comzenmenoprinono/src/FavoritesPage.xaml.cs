@@ -123,6 +123,8 @@ namespace com.zenmeno.prinono
             }
             catch (Exception)
             {
+                // Not saved: the favourite stays, as in the file.
+                Runtime.Instance.Favorites.Add(recv);
             }
 
             Load();

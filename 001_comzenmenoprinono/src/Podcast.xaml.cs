@@ -43,7 +43,13 @@ namespace com.zenmeno.prinono
 
             if (FeedItems == null)
             {
-                await LoadItems();
+                try
+                {
+                    await LoadItems();
+                }
+                catch (Exception)
+                {
+                }
                 progressFetch.IsRunning = false;
                 progressFetch.IsVisible = false;
             }
@@ -72,7 +78,7 @@ namespace com.zenmeno.prinono
             }
             catch (Exception)
             {
-
+                item.Stop();
             }
         }
         private async void TapGestureRecognizer_Tapped_Download(object sender, EventArgs e)
@@ -138,7 +144,13 @@ namespace com.zenmeno.prinono
             FeedItems = null;
             BindableLayout.SetItemsSource(stackLayout, FeedItems);
             IsRefreshing = true;
-            await LoadItems();
+            try
+            {
+                await LoadItems();
+            }
+            catch (Exception)
+            {
+            }
             IsRefreshing = false;
             refreshView.IsRefreshing = false;
         }

@@ -21,9 +21,12 @@ namespace com.zenmeno.prinono.Droid
             AssetFileDescriptor fileDescriptoProvider = Application.Context.Assets.OpenFd(fileName);
 
             player.Prepared += (s, e) => { player.Start(); };
+            player.Completion += (s, e) => { player.Release(); };
             // Offset and length select this asset's bytes within the package file the descriptor
             // opens.
             player.SetDataSource(fileDescriptoProvider.FileDescriptor, fileDescriptoProvider.StartOffset, fileDescriptoProvider.Length);
+            // The player keeps its own reference to the data, so the descriptor can close now.
+            fileDescriptoProvider.Close();
             player.Prepare();
         }
     }

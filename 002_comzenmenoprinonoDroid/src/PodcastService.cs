@@ -32,6 +32,13 @@ namespace com.zenmeno.prinono.Droid
                 // seek always ends playing, even from pause.
                 podcastPlayer.SeekComplete += PodcastPlayer_SeekComplete;
                 podcastPlayer.Completion += PodcastPlayer_Completion;
+
+                podcastPlayer.Prepared += (o, s) =>
+                {
+                    OnReady?.Invoke(this, new EventArgs());
+                    podcastPlayer.Start();
+                    IsPaused = false;
+                };
             }
 
             private void PodcastPlayer_Completion(object sender, EventArgs e)
@@ -78,13 +85,6 @@ namespace com.zenmeno.prinono.Droid
                 // Reset returns the player to idle, the only state that accepts SetDataSource, so
                 // Play can run again.
                 podcastPlayer.Reset();
-
-                podcastPlayer.Prepared += (o, s) =>
-                {
-                    OnReady?.Invoke(this, new EventArgs());
-                    podcastPlayer.Start();
-                    IsPaused = false;
-                };
 
                 podcastPlayer.SetDataSource(fileName);
                 podcastPlayer.Prepare();

@@ -208,6 +208,11 @@ namespace Android.Content.Res
         public Java.IO.FileDescriptor FileDescriptor { get; }
         public long StartOffset { get; }
         public long Length { get; }
+
+        /// <summary>The stand-in's descriptor only names the asset's file and holds nothing open.</summary>
+        public void Close()
+        {
+        }
     }
 }
 

@@ -22,7 +22,7 @@ namespace Android.Media
 
     public class MediaPlayer
     {
-        enum State { Idle, Initialized, Prepared, Started, Paused, Stopped, PlaybackCompleted }
+        enum State { Idle, Initialized, Prepared, Started, Paused, Stopped, PlaybackCompleted, End }
 
         static readonly HttpClient http = new HttpClient();
 
@@ -141,6 +141,12 @@ namespace Android.Media
             source = null;
             open = null;
             duration = position = 0;
+        }
+
+        public void Release()
+        {
+            Halt(State.End);
+            Log.Write($"MediaPlayer: release {source}");
         }
 
         bool Allowed(string call, params State[] states)

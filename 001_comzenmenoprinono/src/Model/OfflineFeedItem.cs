@@ -302,17 +302,19 @@ namespace com.zenmeno.prinono.Model
             State = PodcastState.Playing;
 
             timer.Interval = 1000;
-            timer.Elapsed += (s, e) =>
-            {
-                CurrentTime = TimeSpan.FromSeconds(player.CurrentTime).ToString(@"hh\:mm\:ss");
-
-                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(PlayPercentageProgress)));
-
-                if (EndTime == "00:00:00" && player != null)
+            // The tick and the player's handlers are added once, with the player.
+            if (player == null)
+                timer.Elapsed += (s, e) =>
                 {
-                    EndTime = player.TrackDuration.ToString(@"hh\:mm\:ss");
-                }
-            };
+                    CurrentTime = TimeSpan.FromSeconds(player.CurrentTime).ToString(@"hh\:mm\:ss");
+
+                    PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(PlayPercentageProgress)));
+
+                    if (EndTime == "00:00:00" && player != null)
+                    {
+                        EndTime = player.TrackDuration.ToString(@"hh\:mm\:ss");
+                    }
+                };
             timer.Start();
 
             // Reuses an existing player. A downloaded file is preferred over streaming from Link.
@@ -322,17 +324,17 @@ namespace com.zenmeno.prinono.Model
                     player = service.GetPlayer(FileName);
                 else
                     player = service.GetPlayer(Link);
+
+                // When the track ends, Stop returns the item to Idle.
+                player.OnComplete += (o, s) =>
+                {
+                    Stop();
+                };
+
+                player.OnReady += (o, s) => {
+                    EndTime = player.TrackDuration.ToString(@"hh\:mm\:ss");
+                };
             }
-
-            // When the track ends, Stop returns the item to Idle.
-            player.OnComplete += (o, s) =>
-            {
-                Stop();
-            };
-
-            player.OnReady += (o, s) => {
-                EndTime = player.TrackDuration.ToString(@"hh\:mm\:ss");
-            };
 
             Image.Source = "pause.png";
 

@@ -278,9 +278,8 @@ namespace com.zenmeno.prinono.Model
 		}
 
 		/// <summary>
-		/// The dot becomes a comma before parsing, so the result depends on the current culture
-		/// treating a comma as the decimal separator. ".5" becomes "0,5" and "3." becomes "3,0".
-		/// Unparsable text gives 0.
+		/// The dot becomes a comma before parsing, and the comma is read as the decimal separator
+		/// in every culture. ".5" becomes "0,5" and "3." becomes "3,0". Unparsable text gives 0.
 		/// </summary>
 		public static double ToDouble ( this string value )
 		{
@@ -294,7 +293,7 @@ namespace com.zenmeno.prinono.Model
 			if ( value.EndsWith ( "," ) ) {
 				value += "0";
 			}
-			double.TryParse ( value, out double result );
+			double.TryParse ( value, NumberStyles.Float, new NumberFormatInfo { NumberDecimalSeparator = "," }, out double result );
 			return result;
 		}
 
@@ -311,7 +310,7 @@ namespace com.zenmeno.prinono.Model
 			if ( value.EndsWith ( "," ) ) {
 				value += "0";
 			}
-			decimal.TryParse ( value, out decimal result );
+			decimal.TryParse ( value, NumberStyles.Float, new NumberFormatInfo { NumberDecimalSeparator = "," }, out decimal result );
 			return result;
 		}
 
@@ -328,10 +327,10 @@ namespace com.zenmeno.prinono.Model
 			var result = false;
 			try {
 				var value = obj.ToSafeString ();
-				// Numeric values are converted from the original object, so an int 1 gives true.
+				// Numeric values, such as an int 1 or the text "1", give true when not zero.
 				// Other text must read True or False, and any conversion failure gives false.
 				if ( value.IsNumeric () ) {
-					result = Convert.ToBoolean ( obj );
+					result = Convert.ToBoolean ( Convert.ToInt64 ( value ) );
 				} else {
 					result = Convert.ToBoolean ( value );
 				}

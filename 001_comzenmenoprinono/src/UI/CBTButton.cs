@@ -28,6 +28,9 @@ namespace com.zenmeno.prinono.UI
 		private static void OnFontSizeFactorChanged ( BindableObject bindable, object oldValue, object newValue )
 		{
 			CBTButton buttonControl = (CBTButton)bindable;
+			// Set back to 1 from another factor, the font returns to the named size.
+			if ( (double)oldValue != 1 && (double)newValue == 1 )
+				buttonControl.FontSize = Device.GetNamedSize ( buttonControl.NamedFontSize, typeof ( Button ) );
 			buttonControl.OnFontSizeChangedImpl ();
 		}
 

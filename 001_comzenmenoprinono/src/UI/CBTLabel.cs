@@ -28,6 +28,9 @@ namespace com.zenmeno.prinono.UI
 		private static void OnFontSizeFactorChanged ( BindableObject bindable, object oldValue, object newValue )
 		{
 			CBTLabel labelControl = (CBTLabel)bindable;
+			// Set back to 1 from another factor, the font returns to the named size.
+			if ( (double)oldValue != 1 && (double)newValue == 1 )
+				labelControl.FontSize = Device.GetNamedSize ( labelControl.NamedFontSize, typeof ( Label ) );
 			labelControl.OnFontSizeChangedImpl ();
 		}
 
