@@ -237,14 +237,14 @@ namespace com.zenmeno.prinono
                     var str = response.Content.ReadAsStringAsync().Result;
                     if (str != null)
                     {
-                        ArchivePodcastResult x = Newtonsoft.Json.JsonConvert.DeserializeObject<ArchivePodcastResult>(str);
-                        if (x != null && x.data != null)
+                        ArchivePodcastResult result = Newtonsoft.Json.JsonConvert.DeserializeObject<ArchivePodcastResult>(str);
+                        if (result != null && result.data != null)
                         {
                             if (CurrentItem != null)
                             {
                                 CurrentItem.Stop();
                             }
-                            foreach (var item in x.data?.episodeArchive)
+                            foreach (var item in result.data?.episodeArchive)
                             {
                                 CurrentItem = new OfflineFeedItem(item);
                                 this.FeedItems.Add(CurrentItem);

@@ -106,17 +106,17 @@ namespace com.zenmeno.prinono.Droid
             public void SeekForward(int millisdelta)
             {
                 Pause();
-                var num = podcastPlayer.CurrentPosition + millisdelta;
+                var position = podcastPlayer.CurrentPosition + millisdelta;
                 // ClosestSync lands on the nearest sync frame, so the final position may differ
-                // from num.
-                podcastPlayer.SeekTo(num, MediaPlayerSeekMode.ClosestSync);
+                // from position.
+                podcastPlayer.SeekTo(position, MediaPlayerSeekMode.ClosestSync);
             }
 
             public void SeekBack(int millisdelta)
             {
                 Pause();
-                var num = podcastPlayer.CurrentPosition - millisdelta;
-                podcastPlayer.SeekTo(num, MediaPlayerSeekMode.ClosestSync);
+                var position = podcastPlayer.CurrentPosition - millisdelta;
+                podcastPlayer.SeekTo(position, MediaPlayerSeekMode.ClosestSync);
             }
 
             public void Stop()

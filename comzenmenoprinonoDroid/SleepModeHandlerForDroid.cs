@@ -10,7 +10,7 @@ namespace com.zenmeno.prinono.Droid
 {
     public class SleepModeHandlerForDroid : ISleepModeHandler
     {
-        #region ISleepModeHandlerForDroid implementation
+        #region ISleepModeHandler implementation
         public void BlockSleepMode(bool blockSleepMode)
         {
             Device.BeginInvokeOnMainThread(() =>
