@@ -20,7 +20,7 @@ namespace com.zenmeno.prinono
         public Podcast()
         {
             InitializeComponent();
-            if (Device.RuntimePlatform == "iOS")
+            if (Device.RuntimePlatform == Device.iOS)
                 textViewSettingsTitle.Margin = new Thickness(0, 50, 0, 0);
             IconImageSource = "podcast.png";
             

@@ -60,7 +60,7 @@ namespace com.zenmeno.prinono.Model
             var folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "..", "Library");
             if (!Directory.Exists(folder))
             {
-                var dirInfo = Directory.CreateDirectory(folder);
+                Directory.CreateDirectory(folder);
             }
 
             var path = Path.Combine(folder, "prinono_favorites.json");
@@ -84,7 +84,7 @@ namespace com.zenmeno.prinono.Model
             var folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "..", "Library");
             if (!Directory.Exists(folder))
             {
-                var dirInfo = Directory.CreateDirectory(folder);
+                Directory.CreateDirectory(folder);
             }
 
             var path = Path.Combine(folder, "prinono_favorites.json");
